@@ -113,11 +113,11 @@ namespace EVTARIX.obvoDex.EVM
         public int Status_GetText(int code, ref string Text)
         {
             // The text buffer is fixed at 64 bytes, and the same size is passed to the driver as
-            // its limit. GetString decodes the whole buffer, so bytes after the message end up in
-            // Text.
+            // its limit. Text stops at the first NUL the driver wrote.
             byte[] tempBuffer = new byte[64];
             int ret = u2aStatus_GetText(code, tempBuffer, 64);
-            Text = System.Text.Encoding.ASCII.GetString(tempBuffer);
+            int length = Array.IndexOf(tempBuffer, (byte)0);
+            Text = System.Text.Encoding.ASCII.GetString(tempBuffer, 0, length < 0 ? 64 : length);
             return (ret);
         }
 
