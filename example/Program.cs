@@ -16,6 +16,8 @@ class Program
         if (count > 0) {
             u2a.GetSerialNumber(0, ref serial);
             Console.WriteLine("Open " + serial + ": " + u2a.Open(serial) + ", handle " + u2a.u2aHandle);
+            u2a.I2C_RegisterWrite(0x48, 0x01, 0x5A);
+            Console.WriteLine("I2C 0x48 register 0x01 reads back 0x" + u2a.I2C_RegisterRead(0x48, 0x01).ToString("X2"));
             Console.WriteLine("Close: " + u2a.Close());
         }
 

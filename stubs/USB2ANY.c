@@ -17,10 +17,19 @@
 #define MAX_ADAPTERS 16
 #define FIRST_HANDLE 100
 
+/* A target on the I2C bus: 64 KiB of memory whose first 256 bytes are its registers. */
+typedef struct {
+    unsigned char memory[65536];
+    unsigned char pointer;
+} target;
+
 typedef struct {
     char serial[40];
     int open;
     int status;
+    int i2c_speed, i2c_address_length, i2c_pullups;
+    unsigned short smbus_flags;
+    target *targets[1024];
 } adapter;
 
 static adapter adapters[MAX_ADAPTERS];
@@ -68,6 +77,52 @@ static int done(adapter *a, int ret, const char *call, ...)
         fprintf(stderr, " = %d\n", ret);
     }
     return ret;
+}
+
+/* The code of a call that could not be done: invalid handle with no adapter, else out of range. */
+static int error(adapter *a)
+{
+    return a ? ERR_RANGE : ERR_HANDLE;
+}
+
+/* The target at a bus address up to last, allocated the first time it is used; else NULL. */
+static target *bus_target(adapter *a, int address, int last)
+{
+    if (a == NULL || address > last)
+        return NULL;
+    if (a->targets[address] == NULL)
+        a->targets[address] = calloc(1, sizeof(target));
+    return a->targets[address];
+}
+
+static target *i2c(adapter *a, int address)
+{
+    return bus_target(a, address, a && a->i2c_address_length ? 1023 : 127);
+}
+
+static target *smbus(adapter *a, int address)
+{
+    return bus_target(a, address, 127);
+}
+
+/* Moves n bytes between data and the registers from reg on, wrapping at 256; the pointer ends after them. */
+static void registers(target *t, unsigned char reg, int n, unsigned char *data, int write)
+{
+    int i;
+    for (i = 0; i < n; i++, reg++) {
+        if (write)
+            t->memory[reg] = data[i];
+        else
+            data[i] = t->memory[reg];
+    }
+    t->pointer = reg;
+}
+
+/* Where the low nIntBytes bytes of an internal address point in a target's memory, or -1. */
+static long internal_place(unsigned int address, int nIntBytes, int nBytes)
+{
+    long place = nIntBytes >= 4 ? (long)address : (long)(address & ((1ul << (8 * nIntBytes)) - 1));
+    return nIntBytes > 4 || place + nBytes > 65536 ? -1 : place;
 }
 
 int u2aFindControllers(void)
@@ -170,4 +225,197 @@ int u2aLogComment(const char *Comment)
     if (logging)
         fprintf(stderr, "%s\n", Comment ? Comment : "");
     return 0;
+}
+
+int u2aI2C_Control(int handle, int Speed, int AddressLength, int PullUps)
+{
+    adapter *a = find(handle);
+    int ok = a && Speed >= 0 && Speed <= 1 && AddressLength >= 0 && AddressLength <= 1
+        && PullUps >= 0 && PullUps <= 1;
+    if (ok) {
+        a->i2c_speed = Speed;
+        a->i2c_address_length = AddressLength;
+        a->i2c_pullups = PullUps;
+    }
+    return done(a, ok ? 0 : error(a), "u2aI2C_Control(%d, %d, %d, %d)", handle, Speed, AddressLength, PullUps);
+}
+
+int u2aI2C_RegisterWrite(int handle, unsigned short I2C_Address, unsigned char RegisterAddress, unsigned char Value)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    if (t)
+        registers(t, RegisterAddress, 1, &Value, 1);
+    return done(a, t ? 0 : error(a), "u2aI2C_RegisterWrite(%d, %u, %u, %u)", handle, I2C_Address, RegisterAddress, Value);
+}
+
+int u2aI2C_RegisterRead(int handle, unsigned short I2C_Address, unsigned char RegisterAddress)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    unsigned char value = 0;
+    if (t)
+        registers(t, RegisterAddress, 1, &value, 0);
+    return done(a, t ? value : error(a), "u2aI2C_RegisterRead(%d, %u, %u)", handle, I2C_Address, RegisterAddress);
+}
+
+int u2aI2C_MultiRegisterWrite(int handle, unsigned short I2C_Address, unsigned char StartingRegisterAddress, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    if (t)
+        registers(t, StartingRegisterAddress, nBytes, Data, 1);
+    return done(a, t ? 0 : error(a), "u2aI2C_MultiRegisterWrite(%d, %u, %u, %u)", handle, I2C_Address, StartingRegisterAddress, nBytes);
+}
+
+int u2aI2C_MultiRegisterRead(int handle, unsigned short I2C_Address, unsigned char StartingRegisterAddress, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    if (t)
+        registers(t, StartingRegisterAddress, nBytes, Data, 0);
+    return done(a, t ? nBytes : error(a), "u2aI2C_MultiRegisterRead(%d, %u, %u, %u)", handle, I2C_Address, StartingRegisterAddress, nBytes);
+}
+
+int u2aI2C_ReadWithAddress(int handle, unsigned short I2C_Address, unsigned char RegisterAddress, unsigned char *Data, unsigned char nBytes)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    if (t)
+        registers(t, RegisterAddress, nBytes, Data, 0);
+    return done(a, t ? nBytes : error(a), "u2aI2C_ReadWithAddress(%d, %u, %u, %u)", handle, I2C_Address, RegisterAddress, nBytes);
+}
+
+int u2aI2C_InternalWrite(int handle, unsigned short I2C_Slave_Address, unsigned int InternalAddress, unsigned char nIntBytes, unsigned short nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Slave_Address);
+    long place = internal_place(InternalAddress, nIntBytes, nBytes);
+    if (t && place >= 0)
+        memcpy(t->memory + place, Data, nBytes);
+    return done(a, t && place >= 0 ? 0 : error(a), "u2aI2C_InternalWrite(%d, %u, %u, %u, %u)", handle, I2C_Slave_Address, InternalAddress, nIntBytes, nBytes);
+}
+
+int u2aI2C_InternalRead(int handle, unsigned short I2C_Slave_Address, unsigned int InternalAddress, unsigned char nIntBytes, unsigned short nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Slave_Address);
+    long place = internal_place(InternalAddress, nIntBytes, nBytes);
+    if (t && place >= 0)
+        memcpy(Data, t->memory + place, nBytes);
+    return done(a, t && place >= 0 ? nBytes : error(a), "u2aI2C_InternalRead(%d, %u, %u, %u, %u)", handle, I2C_Slave_Address, InternalAddress, nIntBytes, nBytes);
+}
+
+/* No register address is sent: the target takes the first byte as its pointer and stores the rest. */
+int u2aI2C_RawWrite(int handle, unsigned short I2C_Address, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    if (t && nBytes > 0)
+        registers(t, Data[0], nBytes - 1, Data + 1, 1);
+    return done(a, t ? 0 : error(a), "u2aI2C_RawWrite(%d, %u, %u)", handle, I2C_Address, nBytes);
+}
+
+int u2aI2C_RawRead(int handle, unsigned short I2C_Address, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    target *t = i2c(a, I2C_Address);
+    if (t)
+        registers(t, t->pointer, nBytes, Data, 0);
+    return done(a, t ? nBytes : error(a), "u2aI2C_RawRead(%d, %u, %u)", handle, I2C_Address, nBytes);
+}
+
+int u2aSMBUS_Control(int handle, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->smbus_flags = Flags;
+    return done(a, a ? 0 : ERR_HANDLE, "u2aSMBUS_Control(%d, %u)", handle, Flags);
+}
+
+int u2aSMBUS_SendByte(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    if (t)
+        registers(t, CommandCode, 0, NULL, 0);
+    return done(a, t ? 0 : error(a), "u2aSMBUS_SendByte(%d, %u, %u, %u)", handle, I2C_Address, CommandCode, Flags);
+}
+
+int u2aSMBUS_ReceiveByte(int handle, unsigned char I2C_Address, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    unsigned char value = 0;
+    if (t)
+        registers(t, t->pointer, 1, &value, 0);
+    return done(a, t ? value : error(a), "u2aSMBUS_ReceiveByte(%d, %u, %u)", handle, I2C_Address, Flags);
+}
+
+int u2aSMBUS_WriteByte(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned char Data, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    if (t)
+        registers(t, CommandCode, 1, &Data, 1);
+    return done(a, t ? 0 : error(a), "u2aSMBUS_WriteByte(%d, %u, %u, %u, %u)", handle, I2C_Address, CommandCode, Data, Flags);
+}
+
+int u2aSMBUS_ReadByte(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    unsigned char value = 0;
+    if (t)
+        registers(t, CommandCode, 1, &value, 0);
+    return done(a, t ? value : error(a), "u2aSMBUS_ReadByte(%d, %u, %u, %u)", handle, I2C_Address, CommandCode, Flags);
+}
+
+int u2aSMBUS_WriteWord(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned short Data, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    unsigned char word[2] = { Data & 0xFF, Data >> 8 };
+    if (t)
+        registers(t, CommandCode, 2, word, 1);
+    return done(a, t ? 0 : error(a), "u2aSMBUS_WriteWord(%d, %u, %u, %u, %u)", handle, I2C_Address, CommandCode, Data, Flags);
+}
+
+int u2aSMBUS_ReadWord(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    unsigned char word[2] = { 0, 0 };
+    if (t)
+        registers(t, CommandCode, 2, word, 0);
+    return done(a, t ? word[0] | word[1] << 8 : error(a), "u2aSMBUS_ReadWord(%d, %u, %u, %u)", handle, I2C_Address, CommandCode, Flags);
+}
+
+int u2aSMBUS_WriteBlock(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned char Length, unsigned char *DataToWrite, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    if (t)
+        registers(t, CommandCode, Length, DataToWrite, 1);
+    return done(a, t ? 0 : error(a), "u2aSMBUS_WriteBlock(%d, %u, %u, %u, %u)", handle, I2C_Address, CommandCode, Length, Flags);
+}
+
+int u2aSMBUS_ReadBlock(int handle, unsigned char I2C_Address, unsigned char CommandCode, unsigned char Length, unsigned char *DataRead, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    if (t)
+        registers(t, CommandCode, Length, DataRead, 0);
+    return done(a, t ? Length : error(a), "u2aSMBUS_ReadBlock(%d, %u, %u, %u, %u)", handle, I2C_Address, CommandCode, Length, Flags);
+}
+
+int u2aSMBUS_BlockWriteBlockRead(int handle, unsigned short I2C_Address, unsigned char CmdCode, unsigned char nWriteBytes, unsigned char *WriteData, unsigned char nReadBytes, unsigned char *ReadData, unsigned short Flags)
+{
+    adapter *a = find(handle);
+    target *t = smbus(a, I2C_Address);
+    if (t) {
+        registers(t, CmdCode, nWriteBytes, WriteData, 1);
+        registers(t, CmdCode, nReadBytes, ReadData, 0);
+    }
+    return done(a, t ? nReadBytes : error(a), "u2aSMBUS_BlockWriteBlockRead(%d, %u, %u, %u, %u, %u)", handle, I2C_Address, CmdCode, nWriteBytes, nReadBytes, Flags);
 }
