@@ -14,6 +14,9 @@
 #define ERR_RANGE -3
 #define ERR_NO_DATA -4
 
+#define PIN_PULL_UP 1
+#define PIN_OUTPUT 3
+
 #define MAX_ADAPTERS 16
 #define FIRST_HANDLE 100
 
@@ -27,9 +30,18 @@ typedef struct {
     char serial[40];
     int open;
     int status;
-    int i2c_speed, i2c_address_length, i2c_pullups;
+    int i2c[3]; /* speed, address length, pull-ups */
     unsigned short smbus_flags;
     target *targets[1024];
+    int pin_function[13], pin_state[13];
+    int spi[7]; /* phase, polarity, bit direction, character length, chip select, latch, divider */
+    int uart[5]; /* baud rate, parity, bit direction, character length, stop bits */
+    unsigned char uart_received[256];
+    int uart_count;
+    int dac[2][2]; /* operating mode, code */
+    int adc[5]; /* the function of inputs 0-3, reference */
+    int pwm[4][6];
+    int power[2], led, clock[2];
 } adapter;
 
 static adapter adapters[MAX_ADAPTERS];
@@ -85,6 +97,19 @@ static int error(adapter *a)
     return a ? ERR_RANGE : ERR_HANDLE;
 }
 
+/* Stores n values into kept when each is below its number of choices; returns the call's code. */
+static int keep(adapter *a, int n, const int *values, const int *choices, int *kept)
+{
+    int i;
+    if (a == NULL)
+        return ERR_HANDLE;
+    for (i = 0; i < n; i++)
+        if (kept == NULL || values[i] < 0 || values[i] >= choices[i])
+            return ERR_RANGE;
+    memcpy(kept, values, n * sizeof *values);
+    return 0;
+}
+
 /* The target at a bus address up to last, allocated the first time it is used; else NULL. */
 static target *bus_target(adapter *a, int address, int last)
 {
@@ -97,7 +122,7 @@ static target *bus_target(adapter *a, int address, int last)
 
 static target *i2c(adapter *a, int address)
 {
-    return bus_target(a, address, a && a->i2c_address_length ? 1023 : 127);
+    return bus_target(a, address, a && a->i2c[1] ? 1023 : 127);
 }
 
 static target *smbus(adapter *a, int address)
@@ -230,14 +255,8 @@ int u2aLogComment(const char *Comment)
 int u2aI2C_Control(int handle, int Speed, int AddressLength, int PullUps)
 {
     adapter *a = find(handle);
-    int ok = a && Speed >= 0 && Speed <= 1 && AddressLength >= 0 && AddressLength <= 1
-        && PullUps >= 0 && PullUps <= 1;
-    if (ok) {
-        a->i2c_speed = Speed;
-        a->i2c_address_length = AddressLength;
-        a->i2c_pullups = PullUps;
-    }
-    return done(a, ok ? 0 : error(a), "u2aI2C_Control(%d, %d, %d, %d)", handle, Speed, AddressLength, PullUps);
+    int values[] = { Speed, AddressLength, PullUps }, choices[] = { 2, 2, 2 };
+    return done(a, keep(a, 3, values, choices, a ? a->i2c : NULL), "u2aI2C_Control(%d, %d, %d, %d)", handle, Speed, AddressLength, PullUps);
 }
 
 int u2aI2C_RegisterWrite(int handle, unsigned short I2C_Address, unsigned char RegisterAddress, unsigned char Value)
@@ -418,4 +437,202 @@ int u2aSMBUS_BlockWriteBlockRead(int handle, unsigned short I2C_Address, unsigne
         registers(t, CmdCode, nReadBytes, ReadData, 0);
     }
     return done(a, t ? nReadBytes : error(a), "u2aSMBUS_BlockWriteBlockRead(%d, %u, %u, %u, %u, %u)", handle, I2C_Address, CmdCode, nWriteBytes, nReadBytes, Flags);
+}
+
+/* An output pin's level is its output state; an input reads high only when pulled up. */
+static int level(adapter *a, int pin)
+{
+    int function = a->pin_function[pin];
+    return function == PIN_OUTPUT ? a->pin_state[pin] : function == PIN_PULL_UP;
+}
+
+static const int pin_functions[13] = { 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4, 4 };
+static const int pin_states[13] = { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 };
+
+int u2aGPIO_WriteControl(int handle, int GPIO0, int GPIO1, int GPIO2, int GPIO3, int GPIO4, int GPIO5, int GPIO6,
+    int GPIO7, int GPIO8, int GPIO9, int GPIO10, int GPIO11, int GPIO12)
+{
+    adapter *a = find(handle);
+    int values[] = { GPIO0, GPIO1, GPIO2, GPIO3, GPIO4, GPIO5, GPIO6, GPIO7, GPIO8, GPIO9, GPIO10, GPIO11, GPIO12 };
+    return done(a, keep(a, 13, values, pin_functions, a ? a->pin_function : NULL),
+        "u2aGPIO_WriteControl(%d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d)", handle, GPIO0, GPIO1, GPIO2,
+        GPIO3, GPIO4, GPIO5, GPIO6, GPIO7, GPIO8, GPIO9, GPIO10, GPIO11, GPIO12);
+}
+
+int u2aGPIO_WriteState(int handle, int GPIO0, int GPIO1, int GPIO2, int GPIO3, int GPIO4, int GPIO5, int GPIO6,
+    int GPIO7, int GPIO8, int GPIO9, int GPIO10, int GPIO11, int GPIO12)
+{
+    adapter *a = find(handle);
+    int values[] = { GPIO0, GPIO1, GPIO2, GPIO3, GPIO4, GPIO5, GPIO6, GPIO7, GPIO8, GPIO9, GPIO10, GPIO11, GPIO12 };
+    return done(a, keep(a, 13, values, pin_states, a ? a->pin_state : NULL),
+        "u2aGPIO_WriteState(%d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d, %d)", handle, GPIO0, GPIO1, GPIO2,
+        GPIO3, GPIO4, GPIO5, GPIO6, GPIO7, GPIO8, GPIO9, GPIO10, GPIO11, GPIO12);
+}
+
+int u2aGPIO_ReadState(int handle, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    int i, n = nBytes < 13 ? nBytes : 13;
+    for (i = 0; a && i < n; i++)
+        Data[i] = (unsigned char)level(a, i);
+    return done(a, a ? n : ERR_HANDLE, "u2aGPIO_ReadState(%d, %u)", handle, nBytes);
+}
+
+int u2aGPIO_SetPort(int handle, unsigned char GPIO_Port, unsigned char function)
+{
+    adapter *a = find(handle);
+    int value = function;
+    return done(a, keep(a, 1, &value, pin_functions, a && GPIO_Port < 13 ? &a->pin_function[GPIO_Port] : NULL),
+        "u2aGPIO_SetPort(%d, %u, %u)", handle, GPIO_Port, function);
+}
+
+int u2aGPIO_WritePort(int handle, unsigned char GPIO_Port, unsigned char state)
+{
+    adapter *a = find(handle);
+    int value = state;
+    return done(a, keep(a, 1, &value, pin_states, a && GPIO_Port < 13 ? &a->pin_state[GPIO_Port] : NULL),
+        "u2aGPIO_WritePort(%d, %u, %u)", handle, GPIO_Port, state);
+}
+
+int u2aGPIO_ReadPort(int handle, unsigned char GPIO_Port)
+{
+    adapter *a = find(handle);
+    return done(a, a && GPIO_Port < 13 ? level(a, GPIO_Port) : error(a), "u2aGPIO_ReadPort(%d, %u)", handle, GPIO_Port);
+}
+
+/* Drives the pin to polarity for duration, and leaves it at the other level. */
+int u2aGPIO_WritePulse(int handle, unsigned char GPIO_Port, unsigned char polarity, unsigned short duration)
+{
+    adapter *a = find(handle);
+    int ok = a && GPIO_Port < 13 && polarity <= 1;
+    if (ok) {
+        a->pin_function[GPIO_Port] = PIN_OUTPUT;
+        a->pin_state[GPIO_Port] = !polarity;
+    }
+    return done(a, ok ? 0 : error(a), "u2aGPIO_WritePulse(%d, %u, %u, %u)", handle, GPIO_Port, polarity, duration);
+}
+
+int u2aSPI_Control(int handle, int ClockPhase, int ClockPolarity, int BitDirection, int CharacterLength,
+    int LatchType, int LatchPolarity, unsigned char DividerHigh, unsigned char DividerLow)
+{
+    adapter *a = find(handle);
+    int divider = DividerHigh * 256 + DividerLow;
+    int values[] = { ClockPhase, ClockPolarity, BitDirection, CharacterLength, LatchType, LatchPolarity, divider };
+    int choices[] = { 2, 2, 2, 2, 2, 2, 65536 };
+    return done(a, keep(a, 7, values, choices, a && divider ? a->spi : NULL),
+        "u2aSPI_Control(%d, %d, %d, %d, %d, %d, %d, %u, %u)", handle, ClockPhase, ClockPolarity, BitDirection,
+        CharacterLength, LatchType, LatchPolarity, DividerHigh, DividerLow);
+}
+
+/* MOSI is wired to MISO: each byte comes back as sent, cut to 7 bits with a 7-bit character length. */
+int u2aSPI_WriteAndRead(int handle, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    int i;
+    for (i = 0; a && i < nBytes; i++)
+        Data[i] &= a->spi[3] ? 0x7F : 0xFF;
+    return done(a, a ? nBytes : ERR_HANDLE, "u2aSPI_WriteAndRead(%d, %u)", handle, nBytes);
+}
+
+int u2aUART_Control(int handle, int BaudRate, int Parity, int BitDirection, int CharacterLength, int StopBits)
+{
+    adapter *a = find(handle);
+    int values[] = { BaudRate, Parity, BitDirection, CharacterLength, StopBits }, choices[] = { 5, 3, 2, 2, 2 };
+    return done(a, keep(a, 5, values, choices, a ? a->uart : NULL), "u2aUART_Control(%d, %d, %d, %d, %d, %d)",
+        handle, BaudRate, Parity, BitDirection, CharacterLength, StopBits);
+}
+
+/* TX is wired to RX: what is written waits in the receive buffer. */
+int u2aUART_Write(int handle, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    int i, ok = a && a->uart_count + nBytes <= 256;
+    for (i = 0; ok && i < nBytes; i++)
+        a->uart_received[a->uart_count++] = Data[i] & (a->uart[3] ? 0x7F : 0xFF);
+    return done(a, ok ? 0 : error(a), "u2aUART_Write(%d, %u)", handle, nBytes);
+}
+
+int u2aUART_Read(int handle, unsigned char nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    int n = a && a->uart_count < nBytes ? a->uart_count : nBytes;
+    int ret = a == NULL ? ERR_HANDLE : a->uart_count == 0 ? ERR_NO_DATA : n;
+    if (ret >= 0) {
+        memcpy(Data, a->uart_received, n);
+        a->uart_count -= n;
+        memmove(a->uart_received, a->uart_received + n, a->uart_count);
+    }
+    return done(a, ret, "u2aUART_Read(%d, %u)", handle, nBytes);
+}
+
+int u2aDACs_Write(int handle, int WhichDAC, int OperatingMode, unsigned char Value)
+{
+    adapter *a = find(handle);
+    int values[] = { OperatingMode, Value }, choices[] = { 2, 256 };
+    return done(a, keep(a, 2, values, choices, a && WhichDAC >= 0 && WhichDAC < 2 ? a->dac[WhichDAC] : NULL),
+        "u2aDACs_Write(%d, %d, %d, %u)", handle, WhichDAC, OperatingMode, Value);
+}
+
+int u2aADC_Control(int handle, int ADC0, int ADC1, int ADC2, int ADC3, int VREF)
+{
+    adapter *a = find(handle);
+    int values[] = { ADC0, ADC1, ADC2, ADC3, VREF }, choices[] = { 2, 2, 2, 2, 4 };
+    return done(a, keep(a, 5, values, choices, a ? a->adc : NULL), "u2aADC_Control(%d, %d, %d, %d, %d, %d)",
+        handle, ADC0, ADC1, ADC2, ADC3, VREF);
+}
+
+/* DACs 0 and 1 (8 bits, 3.3 V full scale) drive inputs 0 and 1; inputs 2 and 3 are at 0 V. Each input
+   gives volts / reference * 4095, at most 4095, as two bytes, low byte first. */
+int u2aADC_ConvertAndRead(int handle, unsigned char nBytes, unsigned char *Data)
+{
+    static const long reference_tenths[] = { 15, 25, 33, 33 };
+    adapter *a = find(handle);
+    int i, n = nBytes < 8 ? nBytes : 8;
+    for (i = 0; a && i < n; i++) {
+        int input = i / 2, driven = input < 2 && a->adc[input] && a->dac[input][0] == 0;
+        long count = driven ? a->dac[input][1] * 33L * 4095 / (255 * reference_tenths[a->adc[4]]) : 0;
+        count = count > 4095 ? 4095 : count;
+        Data[i] = (unsigned char)(i % 2 ? count >> 8 : count & 0xFF);
+    }
+    return done(a, a ? n : ERR_HANDLE, "u2aADC_ConvertAndRead(%d, %u)", handle, nBytes);
+}
+
+int u2aPWM_Control(int handle, int ModeControl, int WhichPWM, int InputDivider, unsigned short CompareRegister0,
+    int OutputMode1, unsigned short CompareRegister1, int InputDividerEX)
+{
+    adapter *a = find(handle);
+    int values[] = { ModeControl, InputDivider, CompareRegister0, OutputMode1, CompareRegister1, InputDividerEX };
+    int choices[] = { 4, 4, 65536, 8, 65536, 8 };
+    return done(a, keep(a, 6, values, choices, a && WhichPWM >= 0 && WhichPWM < 4 ? a->pwm[WhichPWM] : NULL),
+        "u2aPWM_Control(%d, %d, %d, %d, %u, %d, %u, %d)", handle, ModeControl, WhichPWM, InputDivider,
+        CompareRegister0, OutputMode1, CompareRegister1, InputDividerEX);
+}
+
+int u2aPower_WriteControl(int handle, int Power_3V3, int Power_5V0)
+{
+    adapter *a = find(handle);
+    int values[] = { Power_3V3, Power_5V0 }, choices[] = { 2, 2 };
+    return done(a, keep(a, 2, values, choices, a ? a->power : NULL), "u2aPower_WriteControl(%d, %d, %d)",
+        handle, Power_3V3, Power_5V0);
+}
+
+int u2aPower_ReadStatus(int handle)
+{
+    adapter *a = find(handle);
+    return done(a, a ? a->power[0] | a->power[1] << 1 : ERR_HANDLE, "u2aPower_ReadStatus(%d)", handle);
+}
+
+int u2aLED_WriteControl(int handle, int LED)
+{
+    adapter *a = find(handle);
+    int on = a && LED == 2 ? !a->led : LED, choices[] = { 2 };
+    return done(a, keep(a, 1, &on, choices, a ? &a->led : NULL), "u2aLED_WriteControl(%d, %d)", handle, LED);
+}
+
+int u2aClock_Control(int handle, int ClockDivider1, int ClockDivider2)
+{
+    adapter *a = find(handle);
+    int values[] = { ClockDivider1, ClockDivider2 }, choices[] = { 4, 4 };
+    return done(a, keep(a, 2, values, choices, a ? a->clock : NULL), "u2aClock_Control(%d, %d, %d)",
+        handle, ClockDivider1, ClockDivider2);
 }
