@@ -192,7 +192,7 @@ namespace EVTARIX.obvoDex.EVM
 
         public int SendRawDataBuf(byte[] Data, Byte nBytes)
         {
-            return (u2aSendRawData(m_u2aHandle, Data, nBytes));
+            return (u2aSendRawDataBuf(m_u2aHandle, Data, nBytes));
         }
 
         [DllImport("USB2ANY.dll")]

@@ -17,6 +17,8 @@
 #define PIN_PULL_UP 1
 #define PIN_OUTPUT 3
 
+#define VERSION "stand-in 1.0.0"
+
 #define MAX_ADAPTERS 16
 #define FIRST_HANDLE 100
 
@@ -42,6 +44,15 @@ typedef struct {
     int adc[5]; /* the function of inputs 0-3, reference */
     int pwm[4][6];
     int power[2], led, clock[2];
+    int response_length[256]; /* the bytes kept as each command's response, plus 1; 0: none */
+    unsigned char responses[256][255];
+    unsigned char msp430[65536];
+    int onewire_mode, onewire_timing[5], onewire_output;
+    unsigned long onewire_pulses[256];
+    int easyscale[2], easyscale_length; /* bytes last written, plus 1; 0: none yet */
+    unsigned char easyscale_written[65535];
+    int displayscale[2];
+    unsigned char displayscale_registers[256], pegasus_registers[256];
 } adapter;
 
 static adapter adapters[MAX_ADAPTERS];
@@ -635,4 +646,241 @@ int u2aClock_Control(int handle, int ClockDivider1, int ClockDivider2)
     int values[] = { ClockDivider1, ClockDivider2 }, choices[] = { 4, 4 };
     return done(a, keep(a, 2, values, choices, a ? a->clock : NULL), "u2aClock_Control(%d, %d, %d)",
         handle, ClockDivider1, ClockDivider2);
+}
+
+/* The adapter answers a command with the command's own payload: it is kept as the response. */
+static int keep_response(adapter *a, unsigned char command, const unsigned char *Data, int nBytes)
+{
+    if (a == NULL)
+        return ERR_HANDLE;
+    memcpy(a->responses[command], Data, nBytes);
+    a->response_length[command] = nBytes + 1;
+    return 0;
+}
+
+int u2aSendCommand(int handle, unsigned char command, unsigned char *Data, unsigned char nBytes)
+{
+    adapter *a = find(handle);
+    return done(a, keep_response(a, command, Data, nBytes), "u2aSendCommand(%d, %u, %u)", handle, command, nBytes);
+}
+
+/* Data[0] is the command code and the rest its payload. */
+static int send_raw(const char *call, int handle, unsigned char *Data, unsigned char nBytes)
+{
+    adapter *a = find(handle);
+    int ret = nBytes ? keep_response(a, Data[0], Data + 1, nBytes - 1) : error(a);
+    return done(a, ret, "%s(%d, %u)", call, handle, nBytes);
+}
+
+int u2aSendRawData(int handle, unsigned char *Data, unsigned char nBytes)
+{
+    return send_raw("u2aSendRawData", handle, Data, nBytes);
+}
+
+int u2aSendRawDataBuf(int handle, unsigned char *Data, unsigned char nBytes)
+{
+    return send_raw("u2aSendRawDataBuf", handle, Data, nBytes);
+}
+
+int u2aGetCommandResponse(int handle, unsigned char command, unsigned char *Data, unsigned char nBytes)
+{
+    adapter *a = find(handle);
+    int kept = a ? a->response_length[command] - 1 : 0, n = kept < nBytes ? kept : nBytes;
+    if (n > 0)
+        memcpy(Data, a->responses[command], n);
+    return done(a, a == NULL ? ERR_HANDLE : kept < 0 ? ERR_NO_DATA : n, "u2aGetCommandResponse(%d, %u, %u)",
+        handle, command, nBytes);
+}
+
+/* Moves n bytes between data and the MSP430 memory from address on; nothing may pass 0xFFFF. */
+static int msp430(adapter *a, long address, long n, unsigned char *data, int write)
+{
+    if (a == NULL || address + n > 65536)
+        return error(a);
+    memcpy(write ? a->msp430 + address : data, write ? data : a->msp430 + address, n);
+    return 0;
+}
+
+int u2aMSP430_ByteWrite(int handle, unsigned short Address, unsigned char Value)
+{
+    adapter *a = find(handle);
+    return done(a, msp430(a, Address, 1, &Value, 1), "u2aMSP430_ByteWrite(%d, %u, %u)", handle, Address, Value);
+}
+
+int u2aMSP430_ByteRead(int handle, unsigned short Address)
+{
+    adapter *a = find(handle);
+    unsigned char value;
+    int ret = msp430(a, Address, 1, &value, 0);
+    return done(a, ret ? ret : value, "u2aMSP430_ByteRead(%d, %u)", handle, Address);
+}
+
+int u2aMSP430_WordWrite(int handle, unsigned short Address, unsigned short Value)
+{
+    adapter *a = find(handle);
+    unsigned char word[2] = { Value & 0xFF, Value >> 8 };
+    return done(a, msp430(a, Address, 2, word, 1), "u2aMSP430_WordWrite(%d, %u, %u)", handle, Address, Value);
+}
+
+int u2aMSP430_WordRead(int handle, unsigned short Address)
+{
+    adapter *a = find(handle);
+    unsigned char word[2];
+    int ret = msp430(a, Address, 2, word, 0);
+    return done(a, ret ? ret : word[0] | word[1] << 8, "u2aMSP430_WordRead(%d, %u)", handle, Address);
+}
+
+int u2aMSP430_MemoryWrite(int handle, unsigned short Address, unsigned short nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    return done(a, msp430(a, Address, nBytes, Data, 1), "u2aMSP430_MemoryWrite(%d, %u, %u)", handle, Address, nBytes);
+}
+
+int u2aMSP430_MemoryRead(int handle, unsigned short Address, unsigned short nBytes, unsigned char *Data)
+{
+    adapter *a = find(handle);
+    int ret = msp430(a, Address, nBytes, Data, 0);
+    return done(a, ret ? ret : nBytes, "u2aMSP430_MemoryRead(%d, %u, %u)", handle, Address, nBytes);
+}
+
+int u2aFirmwareVersion_Read(int handle, char *szVersion, int bufsize)
+{
+    adapter *a = find(handle);
+    if (a && bufsize >= 1)
+        snprintf(szVersion, (size_t)bufsize, "%s", VERSION);
+    return done(a, a && bufsize >= 1 ? (int)strlen(szVersion) : error(a), "u2aFirmwareVersion_Read(%d, %d)",
+        handle, bufsize);
+}
+
+int u2aOneWire_SetMode(int handle, unsigned short nMode)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->onewire_mode = nMode;
+    return done(a, a ? 0 : ERR_HANDLE, "u2aOneWire_SetMode(%d, %u)", handle, nMode);
+}
+
+int u2aOneWire_PulseSetup(int handle, unsigned short timeSetup, unsigned short timeLow, unsigned short timeHigh,
+    unsigned short timeStore, int flags)
+{
+    adapter *a = find(handle);
+    int values[] = { timeSetup, timeLow, timeHigh, timeStore, flags };
+    if (a)
+        memcpy(a->onewire_timing, values, sizeof values);
+    return done(a, a ? 0 : ERR_HANDLE, "u2aOneWire_PulseSetup(%d, %u, %u, %u, %u, %d)", handle, timeSetup, timeLow,
+        timeHigh, timeStore, flags);
+}
+
+int u2aOneWire_PulseWriteEx(int handle, unsigned char address, unsigned short pulses)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->onewire_pulses[address] += pulses;
+    return done(a, a ? 0 : ERR_HANDLE, "u2aOneWire_PulseWriteEx(%d, %u, %u)", handle, address, pulses);
+}
+
+int u2aOneWire_PulseWrite(int handle, unsigned char address, unsigned char pulses)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->onewire_pulses[address] += pulses;
+    return done(a, a ? 0 : ERR_HANDLE, "u2aOneWire_PulseWrite(%d, %u, %u)", handle, address, pulses);
+}
+
+int u2aOneWire_SetOutput(int handle, unsigned char state)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->onewire_output = state;
+    return done(a, a ? 0 : ERR_HANDLE, "u2aOneWire_SetOutput(%d, %u)", handle, state);
+}
+
+int u2aEasyScale_Control(int handle, unsigned short UpperThreshold, unsigned short LowerThreshold)
+{
+    adapter *a = find(handle);
+    int values[] = { UpperThreshold, LowerThreshold }, choices[] = { 65536, 65536 };
+    return done(a, keep(a, 2, values, choices, a ? a->easyscale : NULL), "u2aEasyScale_Control(%d, %u, %u)",
+        handle, UpperThreshold, LowerThreshold);
+}
+
+/* The line is looped back: the data bytes sent are kept for the next read. */
+int u2aEasyScale_Write(int handle, unsigned char *DataBytes, unsigned short nBytes, unsigned char *DataBits,
+    unsigned short nBits, unsigned short WriteSpeed, unsigned short WriteACK)
+{
+    adapter *a = find(handle);
+    (void)DataBits;
+    if (a) {
+        memcpy(a->easyscale_written, DataBytes, nBytes);
+        a->easyscale_length = nBytes + 1;
+    }
+    return done(a, a ? 0 : ERR_HANDLE, "u2aEasyScale_Write(%d, %u, %u, %u, %u)", handle, nBytes, nBits, WriteSpeed,
+        WriteACK);
+}
+
+int u2aEasyScale_Read(int handle, unsigned short ReadSpeed, unsigned short nBytes, unsigned short nBits,
+    unsigned char *DataBuffer)
+{
+    adapter *a = find(handle);
+    int kept = a ? a->easyscale_length - 1 : 0, n = kept < nBytes ? kept : nBytes;
+    if (n > 0)
+        memcpy(DataBuffer, a->easyscale_written, n);
+    return done(a, a == NULL ? ERR_HANDLE : kept < 0 ? ERR_NO_DATA : n, "u2aEasyScale_Read(%d, %u, %u, %u)",
+        handle, ReadSpeed, nBytes, nBits);
+}
+
+/* On the looped line readData gets writeData's (nBits + 7) / 8 bytes back. */
+static int loop_back(adapter *a, unsigned short nBits, const unsigned char *writeData, unsigned char *readData)
+{
+    int n = (nBits + 7) / 8;
+    if (a == NULL)
+        return ERR_HANDLE;
+    memcpy(readData, writeData, n);
+    return n;
+}
+
+int u2aEasyScale_WriteAndRead(int handle, unsigned short nBits, unsigned char *writeData, unsigned char *readData,
+    unsigned short writeSpeed, unsigned short writeACK)
+{
+    adapter *a = find(handle);
+    return done(a, loop_back(a, nBits, writeData, readData), "u2aEasyScale_WriteAndRead(%d, %u, %u, %u)", handle,
+        nBits, writeSpeed, writeACK);
+}
+
+int u2aDisplayScale_Setup(int handle, unsigned short options, unsigned short speed)
+{
+    adapter *a = find(handle);
+    int values[] = { options, speed }, choices[] = { 65536, 65536 };
+    return done(a, keep(a, 2, values, choices, a ? a->displayscale : NULL), "u2aDisplayScale_Setup(%d, %u, %u)",
+        handle, options, speed);
+}
+
+int u2aDisplayScale_WriteReg(int handle, unsigned char address, unsigned char data)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->displayscale_registers[address] = data;
+    return done(a, a ? 0 : ERR_HANDLE, "u2aDisplayScale_WriteReg(%d, %u, %u)", handle, address, data);
+}
+
+int u2aDisplayScale_ReadReg(int handle, unsigned char address)
+{
+    adapter *a = find(handle);
+    return done(a, a ? a->displayscale_registers[address] : ERR_HANDLE, "u2aDisplayScale_ReadReg(%d, %u)", handle,
+        address);
+}
+
+int u2aDisplayScale_WriteAndRead(int handle, unsigned short nBits, unsigned char *writeData, unsigned char *readData)
+{
+    adapter *a = find(handle);
+    return done(a, loop_back(a, nBits, writeData, readData), "u2aDisplayScale_WriteAndRead(%d, %u)", handle, nBits);
+}
+
+/* Writes value to the test register at address and returns what reads back from it. */
+int u2aPegasus_Test(int handle, unsigned char address, unsigned char value)
+{
+    adapter *a = find(handle);
+    if (a)
+        a->pegasus_registers[address] = value;
+    return done(a, a ? a->pegasus_registers[address] : ERR_HANDLE, "u2aPegasus_Test(%d, %u, %u)", handle, address,
+        value);
 }

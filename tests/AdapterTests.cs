@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Runtime.InteropServices;
 using EVTARIX.obvoDex.EVM;
 using Xunit;
 
@@ -67,32 +64,21 @@ public class AdapterTests
         Assert.Equal("Adapter not found", text);
     }
 
-    [DllImport("libc")] static extern int dup(int fd);
-    [DllImport("libc")] static extern int dup2(int fd, int fd2);
-    [DllImport("libc")] static extern int close(int fd);
-
     [Fact]
     public void DebugLogShowsTheCallsOpenMakes()
     {
-        string serial = "", path = Path.GetTempFileName();
+        string serial = "";
         u2a.GetSerialNumber(0, ref serial);
         Assert.Equal(0, u2a.SuppressSplash(0));
         Assert.Equal(0, u2a.SetReceiveTimeout(50));
         Assert.True(u2a.EnableDeviceDetectMsg(true, 0, 1024));
 
-        // The stand-in writes its log to stderr; it is sent to a file for the length of the calls.
-        int saved = dup(2);
-        using (FileStream log = new FileStream(path, FileMode.Create)) {
-            dup2((int)log.SafeFileHandle.DangerousGetHandle(), 2);
+        string[] lines = StandInLog.Capture(() => {
             Assert.True(u2a.EnableDebugLogging(true));
             u2a.Open(serial);
             u2a.EnableDebugLogging(false);
             u2a.Open(serial);
-            dup2(saved, 2);
-            close(saved);
-        }
-        string[] lines = File.ReadAllLines(path);
-        File.Delete(path);
+        });
         Assert.Equal(new[] {
             "u2aEnableDebugLogging(1) = 1",
             "u2aSuppressSplash(1) = 0",
