@@ -435,8 +435,7 @@ namespace EVTARIX.obvoDex.EVM
 
         public int UART_Control(UART_BaudRate _UART_BaudRate, UART_Parity _UART_Parity, UART_BitDirection _UART_BitDirection, UART_CharacterLength _UART_CharacterLength, UART_StopBits _UART_StopBits)
         {
-            int ret = u2aUART_Control(m_u2aHandle, _UART_BaudRate, _UART_Parity, _UART_BitDirection, _UART_CharacterLength, _UART_StopBits);
-            return(ret);
+            return (u2aUART_Control(m_u2aHandle, _UART_BaudRate, _UART_Parity, _UART_BitDirection, _UART_CharacterLength, _UART_StopBits));
         }
 
         [DllImport("USB2ANY.dll")]
