@@ -61,7 +61,7 @@ static int receive_timeout, splash_suppressed, logging;
 static int detect_enabled, detect_msgno;
 static unsigned int detect_hwnd;
 
-static void bench(void)
+static void attach_adapters(void)
 {
     const char *list = getenv("USB2ANY_SERIALS");
     if (adapter_count >= 0)
@@ -83,7 +83,7 @@ static void bench(void)
 static adapter *find(int handle)
 {
     int i = handle - FIRST_HANDLE;
-    bench();
+    attach_adapters();
     return i >= 0 && i < adapter_count && adapters[i].open ? &adapters[i] : NULL;
 }
 
@@ -163,13 +163,13 @@ static long internal_place(unsigned int address, int nIntBytes, int nBytes)
 
 int u2aFindControllers(void)
 {
-    bench();
+    attach_adapters();
     return done(NULL, adapter_count, "u2aFindControllers()");
 }
 
 int u2aIsUSB2ANYConnected(void)
 {
-    bench();
+    attach_adapters();
     return done(NULL, adapter_count > 0, "u2aIsUSB2ANYConnected()");
 }
 
@@ -189,7 +189,7 @@ int u2aGetSerialNumber(int index, char *SerialNumber)
 int u2aOpen(const char *SerialNumber)
 {
     int i, ret = ERR_NOT_FOUND;
-    bench();
+    attach_adapters();
     for (i = 0; SerialNumber && *SerialNumber && i < adapter_count; i++) {
         if (strcmp(adapters[i].serial, SerialNumber) == 0) {
             adapters[i].open = 1;
